@@ -1,0 +1,9 @@
+namespace LANLETIA.UserControls;
+
+public partial class RealTimeView
+{
+    public RealTimeView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace LANLETIA.Views;
+
+public partial class PortSettingsWindow
+{
+    public PortSettingsWindow()
+    {
+        InitializeComponent();
+    }
+}
