@@ -40,7 +40,7 @@ namespace Power_Quality_Analyser;
                 case 17: tmp = -Math.Round(value / 10f, 1) * 1000f; break;
                 case 18: tmp = -Math.Round(value / 10f, 1) * 1000f; break;
                 case 19: tmp = -Math.Round(value / 10f, 1) * 1000f; break;
-                case 20: tmp = value * 1000; break;
+                case 20: tmp = -value * 1000; break;
                 case 21: tmp = value; break;
                 case 22: tmp = Math.Round(value / 100f, 2) * 1000f; break;
                 case 23: tmp = -value; break;

@@ -852,7 +852,7 @@ namespace LANLETIA.ViewModels
                     {
                         string filePath = dlg.FileName;
                         // 保存图片
-                        _realTimeVm.PlotControl.Plot.SaveBmp(filePath, pixelWidth, pixelHeight);
+                        _realTimeVm.PlotControl.Plot.Save(filePath, pixelWidth, pixelHeight);
 
                     }
                 });

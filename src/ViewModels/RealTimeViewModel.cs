@@ -71,8 +71,7 @@ namespace LANLETIA.ViewModels
                 X2 = times[_maxX] * 10;
                 PlotControl.Refresh();
 
-                // Trims or zero-pads SharedData to match the window length. The padding loop uses
-                // <=, so it ends one sample longer than the window.
+                // Trims or zero-pads SharedData to match the window length.
                 if (_mainViewModel.SharedData.Count > times[_maxX] * 20)
                 {
                     // Removes from the end so the indices still to visit stay valid.
@@ -83,7 +82,7 @@ namespace LANLETIA.ViewModels
                 }
                 else if (_mainViewModel.SharedData.Count < times[_maxX] * 20)
                 {
-                    for (var i = _mainViewModel.SharedData.Count; i <= times[_maxX] * 20; i++)
+                    for (var i = _mainViewModel.SharedData.Count; i < times[_maxX] * 20; i++)
                     {
                         _mainViewModel.SharedData.Add(0);
                     }
@@ -348,9 +347,10 @@ namespace LANLETIA.ViewModels
             PlotControl.Plot.Axes.SetLimitsX(0, times[_maxX] * 20);
             // Starts at 0..upper. MaxY and MaxX later set a symmetric range of ±(MaxY+1)*100.
             PlotControl.Plot.Axes.SetLimitsY(0, (MaxY + 1) * 100);
-            // Rules limit zooming: at least 1 unit on each axis, and at most 300 samples in x.
+            // Rules limit zooming: at least 1 unit on each axis, and in x at most the largest window
+            // (times[4] = 30, so 600 samples).
             MinimumSpan mySpan = new MinimumSpan(PlotControl.Plot.Axes.Top, PlotControl.Plot.Axes.Left, 1, 1);
-            MaximumSpan myMax = new MaximumSpan(PlotControl.Plot.Axes.Bottom, PlotControl.Plot.Axes.Right, 300, 1);
+            MaximumSpan myMax = new MaximumSpan(PlotControl.Plot.Axes.Bottom, PlotControl.Plot.Axes.Right, times.Values.Max() * 20, 1);
             PlotControl.Plot.Axes.Rules.Add(mySpan);
             PlotControl.Plot.Axes.Rules.Add(myMax);
             fixedTickGenerator = new NumericFixedIntervalWithMinor(1, 10)
@@ -504,8 +504,7 @@ namespace LANLETIA.ViewModels
                     }
                     if (CrosshairText is null)
                     {
-                        // The first label has no "s" unit. Later updates add it.
-                        CrosshairText = PlotControl.Plot.Add.Text($"X={(nearest.X * 0.5):0.##}\nY={strValue}", nearest.Coordinates);
+                        CrosshairText = PlotControl.Plot.Add.Text($"X={(nearest.X * 0.5):0.##}s\nY={strValue}", nearest.Coordinates);
                         // Flips the label to the left or above near the right or bottom edge of
                         // the data area so it stays inside.
                         CrosshairText.OffsetX = pixelX + 50 > dataRect.Right ? -60 : 10;
@@ -557,9 +556,9 @@ namespace LANLETIA.ViewModels
                 else if (PlottableBeingDragged is VerticalLine lineX)
                 {
                     if (lineX == labelLineX1)
-                        X1 = Math.Round(location.HorizontalCenter, 1);
+                        X1 = Math.Round(location.HorizontalCenter * 0.5, 1);
                     if (lineX == labelLineX2)
-                        X2 = Math.Round(location.HorizontalCenter, 1);
+                        X2 = Math.Round(location.HorizontalCenter * 0.5, 1);
                 }
                 // 刷新图表以显示最新的十字准线位置  
                 PlotControl.Refresh();
