@@ -65,8 +65,8 @@ public class SerialPortService : ISerialPortService, IDisposable
                 return false;
             }
             
-            // Replaces any earlier port without closing it, so callers should call Disconnect
-            // first.
+            // Closes any earlier port so the new one does not find it held.
+            Disconnect();
             _serialPort = new SerialPort
             {
                 PortName = name,
@@ -83,6 +83,7 @@ public class SerialPortService : ISerialPortService, IDisposable
             _serialPort.DataReceived += SerialPort_DataReceived;
             _serialPort.ErrorReceived += SerialPort_ErrorReceived;
             _serialPort.Open();
+            ConnectionStatusChanged?.Invoke(true);
             return true;
         }
         catch (UnauthorizedAccessException)
@@ -120,6 +121,7 @@ public class SerialPortService : ISerialPortService, IDisposable
             _serialPort.Close();
             _serialPort.Dispose();
             _serialPort = null;
+            ConnectionStatusChanged?.Invoke(false);
         }
     }
 
