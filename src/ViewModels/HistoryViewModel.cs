@@ -49,8 +49,9 @@ namespace LANLETIA.ViewModels
                     else
                     {
                         // The page must be in 1..ceil(HistoryLen/20), e.g. HistoryLen 45 allows
-                        // pages 1 to 3. A digit string too long for int makes int.Parse throw.
-                        if (int.Parse(str) > 0 && int.Parse(str) <= Math.Ceiling(_mainViewModel.HistoryLen / 20f))
+                        // pages 1 to 3. An empty box, or a digit string too long for int, loads
+                        // no page.
+                        if (int.TryParse(str, out int page) && page > 0 && page <= Math.Ceiling(_mainViewModel.HistoryLen / 20f))
                         {
                             _currentPage = str;
                             OnPropertyChanged(nameof(CurrentPage));
@@ -70,15 +71,17 @@ namespace LANLETIA.ViewModels
                     {
                         // Parameter "0" moves back one page and "1" moves forward. Both go through
                         // the CurrentPage setter, so the range check and the page load run there.
+                        // An empty page counts as 0, so forward goes to page 1.
+                        int.TryParse(CurrentPage, out int currentPage);
                         if (parameter as string == "0")
                         {
-                            int newCurrentPage = int.Parse(CurrentPage) - 1;
+                            int newCurrentPage = currentPage - 1;
                             if (newCurrentPage <= 0) return;
                             CurrentPage = newCurrentPage.ToString();
                         }
                         else if(parameter as string == "1")
                         {
-                            int newCurrentPage = int.Parse(CurrentPage) + 1;
+                            int newCurrentPage = currentPage + 1;
                             if (newCurrentPage > Math.Ceiling(_mainViewModel.HistoryLen / 20f)) return;
                             CurrentPage = newCurrentPage.ToString();
                         }
