@@ -358,13 +358,15 @@ namespace LANLETIA.ViewModels
             // the adapter leads to a reconnect attempt on the next tick.
             if (_serialPortService.IsConnected && !string.IsNullOrEmpty(portName) && SerialPort.GetPortNames().Contains(portName))
             {
-                if (_dataToSend.Length == 0)
+                // The UI thread replaces _dataToSend at any time, so this tick works on one copy.
+                byte[] dataToSend = _dataToSend;
+                if (dataToSend.Length == 0)
                 {
                     return;
                 }
-                // _isReceive is set by OnDataReceived and cleared after each send, so a false
+                // _isReceive is set by OnDataReceived and cleared after each tick, so a false
                 // value here means the previous request got no answer within one timer period.
-                if (!_isReceive && _dataToSend[0] == 0x05)
+                if (!_isReceive && dataToSend[0] == 0x05)
                 {
                     StatusMessage = Localization["hand_fail"];
                 }
@@ -372,14 +374,17 @@ namespace LANLETIA.ViewModels
                 {
                     StatusMessage = Localization["timeout"];
                     //连接成功且超时
-                    if (_dataToSend[0] == 0x0F || _dataToSend[0] == 0x19)
+                    if (dataToSend[0] == 0x0F || dataToSend[0] == 0x19)
                     {
                         _dataToSend = [];
                         _isReceive = false;
                         return;
                     }
                 }
-                _serialPortService.SendData(_dataToSend);
+                // 0x0F and 0x19 are sent once by their commands; while their reply is still
+                // arriving, a tick only waits for the next part.
+                if (dataToSend[0] != 0x0F && dataToSend[0] != 0x19)
+                    _serialPortService.SendData(dataToSend);
                 _isReceive = false;
             }
             else
@@ -469,6 +474,8 @@ namespace LANLETIA.ViewModels
             _timer.Change(-1, -1);
             _serialPortService.Disconnect();
             Localization.ChangeLanguage(langCode);
+            // The reconnect cycle opens the port again and shows the new texts.
+            _timer.Change(0, 1000);
         }
 
         /// <summary>
@@ -524,9 +531,9 @@ namespace LANLETIA.ViewModels
             {
 
                 // Replies carry no command code, so each one is interpreted according to the
-                // command last placed in _dataToSend. Clearing _dataToSend makes later replies be
-                // ignored.
-                switch (_dataToSend[0])
+                // command last placed in _dataToSend. Clearing _dataToSend, even after the check
+                // above, makes later replies be ignored.
+                switch (_dataToSend.FirstOrDefault())
                 {
                     //握手
                     case 0x05:
