@@ -52,6 +52,10 @@ namespace LANLETIA.ViewModels
 
         private int _maxX = 2;
         private int _maxY = 5;
+        /// <summary>
+        /// New data rescales the vertical axis until a vertical range is chosen.
+        /// </summary>
+        private bool _autoScaleY = true;
 
         /// <summary>
         /// 横轴范围索引，[0-1-5-10-15-30]
@@ -68,7 +72,7 @@ namespace LANLETIA.ViewModels
                 fixedTickGenerator.Interval = times[_maxX] * 2;
                 PlotControl.Plot.Axes.SetLimits(0, times[_maxX] * 20, -(MaxY + 1) * 100, (MaxY + 1) * 100);
                 // Puts the second time cursor at the middle of the new window, in seconds.
-                X2 = times[_maxX] * 10;
+                X2 = times[_maxX] * 5;
                 PlotControl.Refresh();
 
                 // Trims or zero-pads SharedData to match the window length.
@@ -107,6 +111,7 @@ namespace LANLETIA.ViewModels
             set
             {
                 SetProperty(ref _maxY, value);
+                _autoScaleY = false;
                 PlotControl.Plot.Axes.SetLimits(0, times[_maxX] * 20, -(MaxY + 1) * 100, (MaxY + 1) * 100);
                 PlotControl.Refresh();
             }
@@ -184,7 +189,7 @@ namespace LANLETIA.ViewModels
             _mainViewModel.SharedData.CollectionChanged += OnSharedDataChanged;
             // Set before the plot exists. The null checks in X2 skip the line update, and the line
             // is later created at this value.
-            X2 = times[_maxX] * 10;
+            X2 = times[_maxX] * 5;
             PlotControl = new WpfPlot();
             InitializePlot();
         }
@@ -201,7 +206,7 @@ namespace LANLETIA.ViewModels
                 // thread.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    PlotControl.Plot.Axes.AutoScaleY();
+                    if (_autoScaleY) PlotControl.Plot.Axes.AutoScaleY();
                     // Refreshes the hover readout for the new data at the same spot, and hides it
                     // once no real point is there.
                     if (CrosshairText is not null && MyCrosshair.IsVisible)
