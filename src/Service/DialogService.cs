@@ -24,7 +24,8 @@ public class DialogService : IDialogService
         }
 
         var view = (Window)Activator.CreateInstance(viewType)!;
-        view.Title = title;
+        // An empty title keeps the window's own.
+        if (!string.IsNullOrEmpty(title)) view.Title = title;
         view.DataContext = viewModel;
         // Setting Owner keeps the window above the main window and centred on it if its startup
         // location is CenterOwner.
@@ -44,7 +45,7 @@ public class DialogService : IDialogService
         }
 
         var view = (Window)Activator.CreateInstance(viewType)!;
-        view.Title = title;
+        if (!string.IsNullOrEmpty(title)) view.Title = title;
         view.DataContext = viewModel;
         view.Owner = Application.Current.MainWindow;
         view.Show();
