@@ -55,7 +55,7 @@ namespace LANLETIA.ViewModels
                         {
                             _currentPage = str;
                             OnPropertyChanged(nameof(CurrentPage));
-                            setRecordData(int.Parse(str));
+                            setRecordData(page);
                         }
                     }
                 }

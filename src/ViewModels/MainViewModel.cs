@@ -364,6 +364,9 @@ namespace LANLETIA.ViewModels
                 {
                     return;
                 }
+                // 0x0F and 0x19 are sent once by their commands; the timer only times out their
+                // reply, and while it is still arriving a tick waits for the next part.
+                bool sentOnce = dataToSend[0] == 0x0F || dataToSend[0] == 0x19;
                 // _isReceive is set by OnDataReceived and cleared after each tick, so a false
                 // value here means the previous request got no answer within one timer period.
                 if (!_isReceive && dataToSend[0] == 0x05)
@@ -374,16 +377,14 @@ namespace LANLETIA.ViewModels
                 {
                     StatusMessage = Localization["timeout"];
                     //连接成功且超时
-                    if (dataToSend[0] == 0x0F || dataToSend[0] == 0x19)
+                    if (sentOnce)
                     {
                         _dataToSend = [];
                         _isReceive = false;
                         return;
                     }
                 }
-                // 0x0F and 0x19 are sent once by their commands; while their reply is still
-                // arriving, a tick only waits for the next part.
-                if (dataToSend[0] != 0x0F && dataToSend[0] != 0x19)
+                if (!sentOnce)
                     _serialPortService.SendData(dataToSend);
                 _isReceive = false;
             }
