@@ -590,7 +590,7 @@ namespace LANLETIA.ViewModels
                             _isReceive = true;
                             // The stored-record count is a single byte, so HistoryLen ranges from
                             // 0 to 255.
-                            HistoryLen = Convert.ToInt32(data[2]);
+                            HistoryLen = data[2];
 
                             historyBytes.Clear();
                             TabelDataContent.Clear();
@@ -626,7 +626,7 @@ namespace LANLETIA.ViewModels
                         StatusMessage = Localization["receive_normal"];
                         // Received packets can be split, so history bytes accumulate across
                         // several DataReceived calls rather than being parsed per packet.
-                        historyBytes.AddRange([.. data]);
+                        historyBytes.AddRange(data);
                         // The table is built only when the accumulated byte count equals exactly
                         // HistoryLen*3; packets are appended until then, and a count that
                         // overshoots never matches, so nothing is shown.
@@ -637,7 +637,7 @@ namespace LANLETIA.ViewModels
                                 // Each history record is 3 bytes: a two-digit pair combined as
                                 // first*100+second, then a unit/range byte passed to the
                                 // formatter. Example: bytes 12, 34, 1 give 1234 with unit code 1.
-                                string value = Utils.CurrentToStringWithUnit((int)Convert.ToUInt32(historyBytes[i * 3]) * 100 + (int)Convert.ToUInt32(historyBytes[i * 3 + 1]), (int)Convert.ToUInt32(historyBytes[i * 3 + 2]));
+                                string value = Utils.CurrentToStringWithUnit(historyBytes[i * 3] * 100 + historyBytes[i * 3 + 1], historyBytes[i * 3 + 2]);
                                 TabelDataContent.Add(new HistoryModel()
                                 {
                                     Num = (TabelDataContent.Count + 1).ToString("000"),
@@ -661,9 +661,9 @@ namespace LANLETIA.ViewModels
                         _isReceive = true;
                         StatusMessage = Localization["receive_normal"];
                         //0~8999,01
-                        int adValue = (int)Convert.ToUInt32(data[0]) * 100 + (int)Convert.ToUInt32(data[1]);
-                        double realTimeValue = Utils.CurrentWithPrefix(adValue, (int)Convert.ToUInt32(data[2]));
-                        RealTimeData = Utils.CurrentToStringWithUnit(adValue, (int)Convert.ToUInt32(data[2]));
+                        int adValue = data[0] * 100 + data[1];
+                        double realTimeValue = Utils.CurrentWithPrefix(adValue, data[2]);
+                        RealTimeData = Utils.CurrentToStringWithUnit(adValue, data[2]);
                         // A NaN from the conversion marks an unusable reading. It is reported in
                         // the status line and not stored, so statistics and the alarm keep their
                         // previous state.
@@ -694,7 +694,7 @@ namespace LANLETIA.ViewModels
                             Min = SharedData.Min();
                             Average = Math.Round(SharedData.Average(), 3);
 
-                            if (AlarmValue != double.NaN && alarmUnitMT != double.NaN && realTimeValue >= AlarmValue * (double)alarmUnitMT)
+                            if (AlarmValue != double.NaN && alarmUnitMT != double.NaN && realTimeValue >= AlarmValue * alarmUnitMT)
                             {
                                 IsAlarm = true;
                             }
@@ -705,8 +705,7 @@ namespace LANLETIA.ViewModels
                         }
                         else
                         {
-                            string tips = string.Format(Localization["data_err"], "");
-                            StatusMessage = tips;
+                            StatusMessage = string.Format(Localization["data_err"], "");
                         }
                         break;
                 }
@@ -716,9 +715,7 @@ namespace LANLETIA.ViewModels
 
         private void onPortError(ErrorData obj)
         {
-            string strTemp = Localization[obj.Key];
-            string result = string.Format(strTemp, obj.Args);
-            StatusMessage = result;
+            StatusMessage = string.Format(Localization[obj.Key], obj.Args);
         }
 
         #region 方法
