@@ -15,7 +15,7 @@ public class SerialPortService : ISerialPortService, IDisposable
     /// </summary>
     private SerialPort? _serialPort;
 
-    // 新增属性：指示串口是否已连接。 
+    // 指示串口是否已连接。
     public bool IsConnected => _serialPort?.IsOpen ?? false;
 
     // 线程安全锁

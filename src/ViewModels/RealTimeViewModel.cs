@@ -361,7 +361,7 @@ namespace LANLETIA.ViewModels
             fixedTickGenerator = new NumericFixedIntervalWithMinor(1, 10)
             {
                 Interval = times[_maxX] * 2,
-                LabelFormatter = (CustomFormatter)
+                LabelFormatter = CustomFormatter
             };
             // This generator is built but not assigned to any axis here.
             myTickGenerator = new NumericAutomatic()
